@@ -62,10 +62,10 @@ namespace UnityEngine
     {
         public string name;
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+        public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
         {
             var map = new Dictionary<Object, Object>();
-            var clone = Copy((GameObject)original, map);
+            var clone = Copy(original, map);
             foreach (var pair in map.Where(p => p.Key is Component))
                 for (var t = pair.Key.GetType(); t != typeof(Component); t = t.BaseType)
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -109,7 +109,6 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         public GameObject(string name) { this.name = name; Add(typeof(Transform)); }
-        public GameObject gameObject => this;
         public Transform transform => (Transform)components[0];
         public bool activeSelf { get; private set; } = true;
         public bool activeInHierarchy => activeSelf && (transform.parent == null

@@ -39,7 +39,7 @@ public class GameController : MonoBehaviour
                 coord.z -= 2f;
                 coord.x = 0f;
             }
-            GameObject ClosedCellTmp = Instantiate(ClosedCell, coord, ClosedCell.transform.rotation) as GameObject;
+            GameObject ClosedCellTmp = Instantiate(ClosedCell, coord, ClosedCell.transform.rotation);
             cellArray[i] = ClosedCellTmp.GetComponent<Cells>();
             cellArray[i].ID = i;
             coord.x += 2f;
@@ -56,7 +56,7 @@ public class GameController : MonoBehaviour
         for (int i = 0; i < a; i++)
         {
             Cells cell = (Cells)cellWithoutMines[Random.Range(0, cellWithoutMines.Count)];
-            cell.GetComponent<Cells>().isMine = true;
+            cell.isMine = true;
             cellWithMines.Add(cell);
             cellWithoutMines.Remove(cell);
         }

@@ -80,8 +80,7 @@ public class MenuManager : MonoBehaviour
     {
         try
         {
-            string[] bestScore = new string[2];
-            bestScore = PlayerPrefs.GetString("Easy").Split(new char[] { ':' });
+            string[] bestScore = PlayerPrefs.GetString("Easy").Split(new char[] { ':' });
             if(bestScore[0] == "99")
                 bestTime[0].text = "Рекорда нет";
             else

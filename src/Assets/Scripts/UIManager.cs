@@ -101,8 +101,7 @@ public class UIManager : MonoBehaviour
     {
         try
         {
-            string[] bestScore = new string[2];
-            bestScore = PlayerPrefs.GetString(Diff).Split(new char[] { ':' });
+            string[] bestScore = PlayerPrefs.GetString(Diff).Split(new char[] { ':' });
 
             int minutes = int.Parse(bestScore[0]);
             int seconds = int.Parse(bestScore[1]);
