@@ -36,9 +36,9 @@ public class Cells : MonoBehaviour
         opened
     }
     
-    bool isInRange(int arr, int IDb)
+    bool isInRange(int length, int id)
     {
-        if(IDb < 0 || IDb >= arr) return false;  
+        if(id < 0 || id >= length) return false;  
         return true;  
     }
 
@@ -149,7 +149,7 @@ public class Cells : MonoBehaviour
     {
         if(status == Status.closed)
         {
-            if(UIManager.Changes())
+            if(UIManager.TakeFlag())
             {
                 status = Status.flagged;
                 flag.SetActive(true);

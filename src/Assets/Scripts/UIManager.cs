@@ -52,7 +52,7 @@ public class UIManager : MonoBehaviour
         }
     }
     
-    public static bool Changes()//вычитает флажок
+    public static bool TakeFlag()//вычитает флажок
     {
         int a = int.Parse(countFlags.text);
         if (a == 0) return false;
@@ -86,9 +86,9 @@ public class UIManager : MonoBehaviour
             titleText.text = "Вы выиграли";
             timeSpended.text = string.Format("Время: {0}:{1}", timeTimer.Minutes, timeTimer.Seconds);
             var a = PlayerPrefs.GetInt("countCellRow");
-            if (a == 9)  isBest("Easy");
-            else if (a == 16)  isBest("Normal");
-            else if (a == 30)  isBest("Hard");
+            if (a == 9)  SaveIfBest("Easy");
+            else if (a == 16)  SaveIfBest("Normal");
+            else if (a == 30)  SaveIfBest("Hard");
         }
         else
         {
@@ -97,7 +97,7 @@ public class UIManager : MonoBehaviour
         panel.gameObject.SetActive(true);
     }
 
-    private static void isBest(string Diff)
+    private static void SaveIfBest(string Diff)
     {
         try
         {
