@@ -112,9 +112,9 @@ public class Cells : MonoBehaviour
             }
             #endregion
             
-            foreach (var i in cellsAround)
+            foreach (var cell in cellsAround)
             {
-                if(i.isMine)
+                if(cell.isMine)
                     countMinesAround++;
             }
             mineAroundText.text = countMinesAround.ToString();
@@ -155,10 +155,10 @@ public class Cells : MonoBehaviour
                 flag.SetActive(true);
                 if (isMine)
                 {
-                    int a = PlayerPrefs.GetInt("unmarkedBomb");
-                    a--;
-                    PlayerPrefs.SetInt("unmarkedBomb", a);
-                    if (a == 0)
+                    int unmarkedBomb = PlayerPrefs.GetInt("unmarkedBomb");
+                    unmarkedBomb--;
+                    PlayerPrefs.SetInt("unmarkedBomb", unmarkedBomb);
+                    if (unmarkedBomb == 0)
                     {
                         GameController.isFinished = true;
                         UIManager.GameOver(true);
@@ -172,9 +172,9 @@ public class Cells : MonoBehaviour
             status = Status.closed;
             if(isMine)
             {
-                int a = PlayerPrefs.GetInt("unmarkedBomb");
-                a++;
-                PlayerPrefs.SetInt("unmarkedBomb", a);
+                int unmarkedBomb = PlayerPrefs.GetInt("unmarkedBomb");
+                unmarkedBomb++;
+                PlayerPrefs.SetInt("unmarkedBomb", unmarkedBomb);
             }
             flag.SetActive(false);
         }

@@ -51,9 +51,9 @@ public class GameController : MonoBehaviour
         cellWithoutMines = new ArrayList(cellArray);
         cellWithoutMines.RemoveAt(ID);
         cellWithMines = new ArrayList();
-        var a = PlayerPrefs.GetInt("countBomb");
+        var countBomb = PlayerPrefs.GetInt("countBomb");
 
-        for (int i = 0; i < a; i++)
+        for (int i = 0; i < countBomb; i++)
         {
             Cells cell = (Cells)cellWithoutMines[Random.Range(0, cellWithoutMines.Count)];
             cell.isMine = true;

@@ -54,10 +54,10 @@ public class UIManager : MonoBehaviour
     
     public static bool TakeFlag()//вычитает флажок
     {
-        int a = int.Parse(countFlags.text);
-        if (a == 0) return false;
-        a--;
-        countFlags.text = a.ToString();
+        int flags = int.Parse(countFlags.text);
+        if (flags == 0) return false;
+        flags--;
+        countFlags.text = flags.ToString();
         return true;
     }
     public void Reset()// перезагрузка уровня и сброс статусов
@@ -85,10 +85,10 @@ public class UIManager : MonoBehaviour
         {
             titleText.text = "Вы выиграли";
             timeSpended.text = string.Format("Время: {0}:{1}", timeTimer.Minutes, timeTimer.Seconds);
-            var a = PlayerPrefs.GetInt("countCellRow");
-            if (a == 9)  SaveIfBest("Easy");
-            else if (a == 16)  SaveIfBest("Normal");
-            else if (a == 30)  SaveIfBest("Hard");
+            var countCellRow = PlayerPrefs.GetInt("countCellRow");
+            if (countCellRow == 9)  SaveIfBest("Easy");
+            else if (countCellRow == 16)  SaveIfBest("Normal");
+            else if (countCellRow == 30)  SaveIfBest("Hard");
         }
         else
         {
